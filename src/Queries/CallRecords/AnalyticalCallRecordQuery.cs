@@ -134,20 +134,20 @@ public class AnalyticalCallRecordQuery : EntityQuery<AnalyticalCallRecordModel>,
         string[] callStatuses,
         CancellationToken cancellationToken = default)
     {
-        var query = new StringBuilder(@"SELECT 1 FROM call_records cr JOIN action_items ai ON ai.call_record_id = cr.id AND ai.action_type = 'Opportunity'");
+        var query = new StringBuilder(@"SELECT 1 FROM call_records cr JOIN action_items ai ON ai.tenant_code = cr.tenant_code AND ai.call_record_id = cr.id AND ai.action_type = 'Opportunity'");
 
         // The contacts join is added when either the keyword filter or the account filter is set,
         // because both conditions read columns of c.
         if ((accountIds != null && accountIds.Any()) || (keywords != null && keywords.Any()))
         {
-            query.Append(@"JOIN contacts c ON c.id = cr.contact_id ");
+            query.Append(@"JOIN contacts c ON c.tenant_code = cr.tenant_code AND c.id = cr.contact_id ");
         }
 
         // Each matching bookmark row yields its own joined row, so a record with two matching
         // bookmark templates is counted twice.
         if (bookmarkIds != null && bookmarkIds.Any())
         {
-            query.Append(@"JOIN bookmark_templates crb ON crb.call_record_id = cr.id ");
+            query.Append(@"JOIN bookmark_templates crb ON crb.tenant_code = cr.tenant_code AND crb.call_record_id = cr.id ");
         }
 
         var tenantCodeParam = new NpgsqlParameter("tenant_code", tenantCode);
@@ -261,7 +261,7 @@ public class AnalyticalCallRecordQuery : EntityQuery<AnalyticalCallRecordModel>,
         FormattableString queryString = $@"
                     SELECT 1
                     FROM call_records cr
-                    JOIN contacts c ON c.id = cr.contact_id
+                    JOIN contacts c ON c.tenant_code = cr.tenant_code AND c.id = cr.contact_id
                     WHERE c.contact_type IN ('Lead', 'Contact')
                     AND cr.tenant_code = {tenantCode}
                     AND cr.team_id = {teamId}
@@ -287,7 +287,7 @@ public class AnalyticalCallRecordQuery : EntityQuery<AnalyticalCallRecordModel>,
         FormattableString queryString = $@"
                     SELECT 1
                     FROM call_records cr
-                    JOIN contacts c ON c.id = cr.contact_id
+                    JOIN contacts c ON c.tenant_code = cr.tenant_code AND c.id = cr.contact_id
                     WHERE c.contact_type IN ('Lead', 'Contact')
                     AND cr.tenant_code = {tenantCode}
                     AND cr.user_id = {userId}
@@ -303,7 +303,7 @@ public class AnalyticalCallRecordQuery : EntityQuery<AnalyticalCallRecordModel>,
     /// <summary>
     /// Counts call records that pass the same optional filters as the filtered opportunity count,
     /// without the action item join, so each record counts once unless a bookmark join repeats it.
-    /// Here the contact and bookmark joins also match on tenant code.
+    /// The contact and bookmark joins match on tenant code, as in the opportunity count.
     /// </summary>
     public Task<int> CountTotalCallsMadeAsync(
         string tenantCode, 
