@@ -15,15 +15,11 @@ public class BookmarkQueryTests : IClassFixture<Database>
     [Fact]
     public async Task FindAllAsync_lists_one_tenants_bookmarks_in_the_order_asked()
     {
-        using (var context = db.NewContext())
-        {
-            context.AddRange(
-                new AnalyticalBookmark { Id = "b", TenantCode = "mine" },
-                new AnalyticalBookmark { Id = "C", TenantCode = "mine" },
-                new AnalyticalBookmark { Id = "a", TenantCode = "mine" },
-                new AnalyticalBookmark { Id = "z", TenantCode = "other" });
-            context.SaveChanges();
-        }
+        db.Save(
+            new AnalyticalBookmark { Id = "b", TenantCode = "mine" },
+            new AnalyticalBookmark { Id = "C", TenantCode = "mine" },
+            new AnalyticalBookmark { Id = "a", TenantCode = "mine" },
+            new AnalyticalBookmark { Id = "z", TenantCode = "other" });
 
         using var read = db.NewContext();
         var bookmarks = await new AnalyticalBookmarkQuery(read).FindAllAsync("mine", "id", "desc");
@@ -37,15 +33,11 @@ public class BookmarkQueryTests : IClassFixture<Database>
         var may = new DateTime(2026, 5, 1, 0, 0, 0, DateTimeKind.Utc);
         TrendingBookmark Row(string id, string tenant, string bookmark, int day, long count)
             => new() { Id = id, TenantCode = tenant, BookmarkId = bookmark, Date = may.AddDays(day - 1), Count = count };
-        using (var context = db.NewContext())
-        {
-            context.AddRange(
-                Row("x3", "mine", "x", 3, 2), Row("x5", "mine", "x", 5, 3), Row("x6", "mine", "x", 6, 100),
-                Row("y4", "mine", "y", 4, 1), Row("y2", "mine", "y", 2, 50),
-                Row("o4", "other", "x", 4, 1000));
-            context.AddRange(Enumerable.Range(2, 14).Select(n => Row("n" + n, "mine", "b" + n, 4, n)));
-            context.SaveChanges();
-        }
+        db.Save(
+            Row("x3", "mine", "x", 3, 2), Row("x5", "mine", "x", 5, 3), Row("x6", "mine", "x", 6, 100),
+            Row("y4", "mine", "y", 4, 1), Row("y2", "mine", "y", 2, 50),
+            Row("o4", "other", "x", 4, 1000));
+        db.Save(Enumerable.Range(2, 14).Select(n => Row("n" + n, "mine", "b" + n, 4, n)).ToArray());
 
         using var read = db.NewContext();
         var trending = await new TrendingBookmarkQuery(read)

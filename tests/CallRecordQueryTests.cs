@@ -25,13 +25,6 @@ public class CallRecordQueryTests : IClassFixture<Database>
             ActionItems = actions.Select((type, i) => new AnalyticalActionItem { Id = id + i, ActionType = type }).ToList()
         };
 
-    void Save(params object[] entities)
-    {
-        using var context = db.NewContext();
-        context.AddRange(entities);
-        context.SaveChanges();
-    }
-
     AnalyticalCallRecordQuery NewQuery() => new(db.NewContext());
 
     [Fact]
@@ -39,7 +32,7 @@ public class CallRecordQueryTests : IClassFixture<Database>
     {
         var atFrom = Call("from", "window", "T", "u", From);
         atFrom.AuditEvents = [new() { Id = "1" }, new() { Id = "2" }];
-        Save(atFrom, Call("to", "window", "T", "u", To), Call("team", "window", "T2", "u", Middle),
+        db.Save(atFrom, Call("to", "window", "T", "u", To), Call("team", "window", "T2", "u", Middle),
             Call("from", "window-other", "T", "u", From));
 
         var records = await NewQuery().FindInDuration("window", From, To, "T");
@@ -55,7 +48,7 @@ public class CallRecordQueryTests : IClassFixture<Database>
             record.CallCampaignId = campaign;
             return record;
         }
-        Save(Campaign(Call("1", "linq", "T", "u", Middle, "Opportunity", "Opportunity", "Task"), "k"),
+        db.Save(Campaign(Call("1", "linq", "T", "u", Middle, "Opportunity", "Opportunity", "Task"), "k"),
             Campaign(Call("2", "linq", "T2", "u", To, "Opportunity"), "k"),
             Campaign(Call("3", "linq", "T", "u2", From, "Opportunity"), "k2"),
             Campaign(Call("4", "linq", "T", "u2", To.AddDays(1), "Opportunity"), "k"),
@@ -79,7 +72,7 @@ public class CallRecordQueryTests : IClassFixture<Database>
             record.Bookmarks = bookmark == null ? [] : [new() { Id = record.Id, BookmarkTemplateId = bookmark }];
             return record;
         }
-        Save(new AnalyticalTeam { Id = "T", TenantCode = tenant, Members = [new() { Id = "m", UserId = "member" }] },
+        db.Save(new AnalyticalTeam { Id = "T", TenantCode = tenant, Members = [new() { Id = "m", UserId = "member" }] },
             new AnalyticalContact { Id = "alice", TenantCode = tenant, FirstName = "Alice", LastName = "Smith", AccountId = "A1" },
             new AnalyticalContact { Id = "bob", TenantCode = tenant, FirstName = "Bob", LastName = "Jones", AccountId = "A2" },
             Record(Call("1", tenant, "T", "u1", From, "Opportunity", "Task"), "alice", "Phone", "Outbound", "Completed", "bm1"),
@@ -134,7 +127,7 @@ public class CallRecordQueryTests : IClassFixture<Database>
             record.ContactId = contact;
             return record;
         }
-        Save(new AnalyticalContact { Id = "lead", TenantCode = "leads", ContactType = ContactType.Lead },
+        db.Save(new AnalyticalContact { Id = "lead", TenantCode = "leads", ContactType = ContactType.Lead },
             new AnalyticalContact { Id = "contact", TenantCode = "leads", ContactType = ContactType.Contact },
             new AnalyticalContact { Id = "customer", TenantCode = "leads", ContactType = ContactType.Customer },
             new AnalyticalContact { Id = "customer", TenantCode = "leads-other", ContactType = ContactType.Lead },

@@ -35,6 +35,13 @@ public sealed class Database : IDisposable
     public AnalyticsContext NewContext()
         => new(new DbContextOptionsBuilder<AnalyticsContext>().UseNpgsql(ConnectionString).Options);
 
+    public void Save(params object[] entities)
+    {
+        using var context = NewContext();
+        context.AddRange(entities);
+        context.SaveChanges();
+    }
+
     public void Dispose()
     {
         using var context = NewContext();

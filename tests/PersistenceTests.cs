@@ -47,26 +47,22 @@ public class PersistenceTests : IClassFixture<Database>
     [Fact]
     public void Saves_each_entity_under_one_id_in_two_tenants_with_enums_as_names()
     {
-        using (var context = db.NewContext())
-        {
-            foreach (var tenant in new[] { "first", "second" })
-                context.AddRange(
-                    new AnalyticalCallRecord
-                    {
-                        Id = "1", TenantCode = tenant, ContactType = ContactType.Lead, CreatedDate = Database.From,
-                        ActionItems = [new() { Id = "1", ActionType = "Opportunity" }],
-                        AuditEvents = [new() { Id = "1", AuditEventType = AuditEventType.Updated }],
-                        Bookmarks = [new() { Id = "1", BookmarkTemplateId = "template" }]
-                    },
-                    new AnalyticalCampaign { Id = "1", TenantCode = tenant, DiallingPreference = DiallingPreference.Preview, Priority = Priority.High },
-                    new AnalyticalContact { Id = "1", TenantCode = tenant, ContactType = ContactType.Customer },
-                    new Insight { Id = "1", TenantCode = tenant, InsightStatus = PhoneInsightStatus.Invalid },
-                    new AnalyticalTeam { Id = "1", TenantCode = tenant, DeviceType = CallMedium.Web, Members = [new() { Id = "1", Role = TeamRoleType.Manager }] },
-                    new AnalyticalStatus { Id = "1", TenantCode = tenant },
-                    new DailyUserInsight { Id = "1", TenantCode = tenant, UserId = tenant, Date = Database.From },
-                    new AnalyticalCallEvent { Id = tenant, TenantCode = tenant, CampaignId = "campaign" });
-            context.SaveChanges();
-        }
+        foreach (var tenant in new[] { "first", "second" })
+            db.Save(
+                new AnalyticalCallRecord
+                {
+                    Id = "1", TenantCode = tenant, ContactType = ContactType.Lead, CreatedDate = Database.From,
+                    ActionItems = [new() { Id = "1", ActionType = "Opportunity" }],
+                    AuditEvents = [new() { Id = "1", AuditEventType = AuditEventType.Updated }],
+                    Bookmarks = [new() { Id = "1", BookmarkTemplateId = "template" }]
+                },
+                new AnalyticalCampaign { Id = "1", TenantCode = tenant, DiallingPreference = DiallingPreference.Preview, Priority = Priority.High },
+                new AnalyticalContact { Id = "1", TenantCode = tenant, ContactType = ContactType.Customer },
+                new Insight { Id = "1", TenantCode = tenant, InsightStatus = PhoneInsightStatus.Invalid },
+                new AnalyticalTeam { Id = "1", TenantCode = tenant, DeviceType = CallMedium.Web, Members = [new() { Id = "1", Role = TeamRoleType.Manager }] },
+                new AnalyticalStatus { Id = "1", TenantCode = tenant },
+                new DailyUserInsight { Id = "1", TenantCode = tenant, UserId = tenant, Date = Database.From },
+                new AnalyticalCallEvent { Id = tenant, TenantCode = tenant, CampaignId = "campaign" });
 
         using var read = db.NewContext();
         var record = read.CallRecords.Include(r => r.ActionItems).Include(r => r.AuditEvents).Include(r => r.Bookmarks)
@@ -100,17 +96,13 @@ public class PersistenceTests : IClassFixture<Database>
     [Fact]
     public void Json_columns_round_trip_and_take_their_defaults()
     {
-        using (var context = db.NewContext())
-        {
-            context.AddRange(
-                new AnalyticalCallRecord { Id = "full", TenantCode = "json", CreatedDate = Database.From, CallEvents = [new(), new()] },
-                new AnalyticalCallRecord { Id = "empty", TenantCode = "json", CreatedDate = Database.From },
-                new AnalyticalCampaign { Id = "full", TenantCode = "json", Assignees = [new(), new()] },
-                new AnalyticalCampaign { Id = "empty", TenantCode = "json" },
-                new DailyUserInsight { Id = "full", TenantCode = "json", UserId = "json", Date = Database.From, InboundCallInsight = new(), OutboundCallInsight = new(), UserStatuses = [new(), new()] },
-                new DailyUserInsight { Id = "empty", TenantCode = "json", UserId = "json", Date = Database.To });
-            context.SaveChanges();
-        }
+        db.Save(
+            new AnalyticalCallRecord { Id = "full", TenantCode = "json", CreatedDate = Database.From, CallEvents = [new(), new()] },
+            new AnalyticalCallRecord { Id = "empty", TenantCode = "json", CreatedDate = Database.From },
+            new AnalyticalCampaign { Id = "full", TenantCode = "json", Assignees = [new(), new()] },
+            new AnalyticalCampaign { Id = "empty", TenantCode = "json" },
+            new DailyUserInsight { Id = "full", TenantCode = "json", UserId = "json", Date = Database.From, InboundCallInsight = new(), OutboundCallInsight = new(), UserStatuses = [new(), new()] },
+            new DailyUserInsight { Id = "empty", TenantCode = "json", UserId = "json", Date = Database.To });
 
         using var read = db.NewContext();
         var records = read.CallRecords.Where(r => r.TenantCode == "json").ToDictionary(r => r.Id);
@@ -126,38 +118,21 @@ public class PersistenceTests : IClassFixture<Database>
     [Fact]
     public void Refuses_a_second_daily_insight_and_an_action_item_on_another_tenants_call()
     {
-        using (var context = db.NewContext())
-        {
-            context.AddRange(
-                new DailyUserInsight { Id = "1", TenantCode = "rules", UserId = "rules", Date = Database.From },
-                new AnalyticalCallRecord { Id = "call", TenantCode = "rules", CreatedDate = Database.From });
-            context.SaveChanges();
-        }
+        db.Save(
+            new DailyUserInsight { Id = "1", TenantCode = "rules", UserId = "rules", Date = Database.From },
+            new AnalyticalCallRecord { Id = "call", TenantCode = "rules", CreatedDate = Database.From });
 
-        using (var context = db.NewContext())
-        {
-            context.Add(new DailyUserInsight { Id = "2", TenantCode = "elsewhere", UserId = "rules", Date = Database.From });
-            Assert.Throws<DbUpdateException>(() => context.SaveChanges());
-        }
-
-        using (var context = db.NewContext())
-        {
-            context.Add(new AnalyticalActionItem { Id = "1", TenantCode = "elsewhere", CallRecordId = "call" });
-            Assert.Throws<DbUpdateException>(() => context.SaveChanges());
-        }
+        Assert.Throws<DbUpdateException>(() => db.Save(new DailyUserInsight { Id = "2", TenantCode = "elsewhere", UserId = "rules", Date = Database.From }));
+        Assert.Throws<DbUpdateException>(() => db.Save(new AnalyticalActionItem { Id = "1", TenantCode = "elsewhere", CallRecordId = "call" }));
     }
 
     [Fact]
     public void OrderBy_sorts_by_a_column_named_in_any_case()
     {
-        using (var context = db.NewContext())
-        {
-            context.AddRange(
-                new AnalyticalContact { Id = "2", TenantCode = "sort", FirstName = "apple" },
-                new AnalyticalContact { Id = "3", TenantCode = "sort", FirstName = "Zebra" },
-                new AnalyticalContact { Id = "1", TenantCode = "sort", FirstName = "Mango" });
-            context.SaveChanges();
-        }
+        db.Save(
+            new AnalyticalContact { Id = "2", TenantCode = "sort", FirstName = "apple" },
+            new AnalyticalContact { Id = "3", TenantCode = "sort", FirstName = "Zebra" },
+            new AnalyticalContact { Id = "1", TenantCode = "sort", FirstName = "Mango" });
 
         using var read = db.NewContext();
         string[] Sorted(string name, string direction)
