@@ -2,6 +2,7 @@
  * The startup migration, storage through the entity configurations, and sorting by a column name.
  */
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Testing;
 using CYVITIX.Analytics.Domain.Models.CallEvents;
@@ -124,6 +125,21 @@ public class PersistenceTests : IClassFixture<Database>
 
         Assert.Throws<DbUpdateException>(() => db.Save(new DailyUserInsight { Id = "2", TenantCode = "elsewhere", UserId = "rules", Date = Database.From }));
         Assert.Throws<DbUpdateException>(() => db.Save(new AnalyticalActionItem { Id = "1", TenantCode = "elsewhere", CallRecordId = "call" }));
+    }
+
+    public class ConfigurationWithAnotherInterfaceFirst : IDisposable, IEntityTypeConfiguration<AnalyticalContact>
+    {
+        public void Dispose() { }
+        public void Configure(EntityTypeBuilder<AnalyticalContact> builder) => builder.HasKey(c => c.Id);
+    }
+
+    [Fact]
+    public void ApplyConfigurations_passes_over_an_interface_that_is_not_generic()
+    {
+        var modelBuilder = new ModelBuilder();
+        modelBuilder.ApplyConfigurations(typeof(ConfigurationWithAnotherInterfaceFirst).Assembly, typeof(IEntityTypeConfiguration<>));
+
+        Assert.NotNull(modelBuilder.Model.FindEntityType(typeof(AnalyticalContact)));
     }
 
     [Fact]

@@ -38,7 +38,7 @@ public static class ModelBuilderExtensions
             // get TEntity type argument from applied IEntityTypeConfiguration<TEntity> interface
             var typeToConfigure = Array.Find(
                 entityTypeConfigurationType.GetInterfaces(),
-                i => i.GetGenericTypeDefinition() == configurationType);
+                i => i.IsConstructedGenericType && i.GetGenericTypeDefinition() == configurationType);
 
             // Each class is built with its parameterless constructor, so a class without one makes
             // Activator.CreateInstance throw.
