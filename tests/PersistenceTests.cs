@@ -117,6 +117,25 @@ public class PersistenceTests : IClassFixture<Database>
     }
 
     [Fact]
+    public void Json_columns_save_a_value_changed_in_place()
+    {
+        db.Save(
+            new AnalyticalCallRecord { Id = "1", TenantCode = "in-place", CreatedDate = Database.From },
+            new DailyUserInsight { Id = "1", TenantCode = "in-place", UserId = "in-place", Date = Database.From });
+
+        using (var change = db.NewContext())
+        {
+            change.CallRecords.Single(r => r.TenantCode == "in-place").CallEvents.Add(new());
+            change.Set<DailyUserInsight>().Single(i => i.TenantCode == "in-place").UserStatuses.Add(new());
+            change.SaveChanges();
+        }
+
+        using var read = db.NewContext();
+        Assert.Single(read.CallRecords.Single(r => r.TenantCode == "in-place").CallEvents);
+        Assert.Single(read.Set<DailyUserInsight>().Single(i => i.TenantCode == "in-place").UserStatuses);
+    }
+
+    [Fact]
     public void Refuses_a_second_daily_insight_and_an_action_item_on_another_tenants_call()
     {
         db.Save(

@@ -20,9 +20,10 @@ public class AnalyticalCallRecordConfiguration : IEntityTypeConfiguration<Analyt
     
     public void Configure(EntityTypeBuilder<AnalyticalCallRecord> builder)
     {
-        // Reference equality means EF notices CallEvents changes only when a different list is
-        // assigned, not when events are added to the same list.
-        ValueComparer<List<CallProgressEvent>> comparer = new ValueComparer<List<CallProgressEvent>>((i, j) => i == j, i => i.GetHashCode());
+        // Equality is by JSON text, with a copy as the snapshot, so EF notices events added to the
+        // same CallEvents list as well as a different list assigned.
+        ValueComparer<List<CallProgressEvent>> comparer = new ValueComparer<List<CallProgressEvent>>((i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
+            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(), i => JsonSerializer.Deserialize<List<CallProgressEvent>>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
         
         builder.HasKey(i => new { i.Id, i.TenantCode });
         

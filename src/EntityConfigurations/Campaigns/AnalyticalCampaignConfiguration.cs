@@ -21,9 +21,10 @@ public class AnalyticalCampaignConfiguration : IEntityTypeConfiguration<Analytic
     
     public void Configure(EntityTypeBuilder<AnalyticalCampaign> builder)
     {
-        // Equality is by reference, so a change to Assignees is tracked only when the property
-        // gets a new array; editing an element in place is not seen.
-        ValueComparer<Assignee[]> comparer = new ValueComparer<Assignee[]>((i, j) => i == j, i => i.GetHashCode());
+        // Equality is by JSON text, with a copy as the snapshot, so editing an element in place is
+        // seen as a change to Assignees.
+        ValueComparer<Assignee[]> comparer = new ValueComparer<Assignee[]>((i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
+            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(), i => JsonSerializer.Deserialize<Assignee[]>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
         
         builder.HasKey(i => new { i.Id, i.TenantCode });
         

@@ -36,15 +36,17 @@ public class DailyUserInsightConfiguration : IEntityTypeConfiguration<DailyUserI
         builder.HasIndex(i => new { i.UserId, i.Date })
             .IsUnique();
 
+        // Both comparers compare the JSON text and keep a copy as the snapshot, so a change made in
+        // place to the loaded object or list is saved.
         var callInsightsComparer = new ValueComparer<CallInsights>(
-            (i, j) => i == j,
-            i => i.GetHashCode());
+            (i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
+            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(),
+            i => JsonSerializer.Deserialize<CallInsights>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
 
-        // The list comparer tests reference equality, so adding to the existing list goes
-        // undetected; assign a new list instead.
         var userStatusesComparer = new ValueComparer<List<UserStatus>>(
-            (i, j) => i == j,
-            i => i.GetHashCode());
+            (i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
+            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(),
+            i => JsonSerializer.Deserialize<List<UserStatus>>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
 
         builder.Property(i => i.InboundCallInsight).IsRequired()
             .HasColumnType("jsonb")
