@@ -13,12 +13,12 @@ using System.Threading;
 
 using CYVITIX.Analytics.Domain.Models.Contacts;
 using CYVITIX.Analytics.Domain.Queries.CallEvents;
-using AnalyticalCallEvenModel = CYVITIX.Analytics.Domain.Models.CallEvents.AnalyticalCallEvent;
+using AnalyticalCallEventModel = CYVITIX.Analytics.Domain.Models.CallEvents.AnalyticalCallEvent;
 
 namespace CYVITIX.Analytics.Persistence.Queries.CallEvents;
 
 [ScopedService(false)]
-public class AnalyticalCallEventQuery : EntityQuery<AnalyticalCallEvenModel>, IAnalyticalCallEventQuery
+public class AnalyticalCallEventQuery : EntityQuery<AnalyticalCallEventModel>, IAnalyticalCallEventQuery
 {
     public AnalyticalCallEventQuery(AnalyticsContext context) : base(context) { }
 
