@@ -3,6 +3,7 @@
  */
 using CYVITIX.Analytics.Domain.Models.Bookmarks;
 using CYVITIX.Analytics.Persistence.Queries.Bookmarks;
+using static CYVITIX.Analytics.Persistence.Tests.Database;
 
 namespace CYVITIX.Analytics.Persistence.Tests;
 
@@ -30,9 +31,8 @@ public class BookmarkQueryTests : IClassFixture<Database>
     [Fact]
     public async Task GetTrendingBookmarksAsync_sums_the_fifteen_highest_over_whole_days()
     {
-        var may = new DateTime(2026, 5, 1, 0, 0, 0, DateTimeKind.Utc);
         TrendingBookmark Row(string id, string tenant, string bookmark, int day, long count)
-            => new() { Id = id, TenantCode = tenant, BookmarkId = bookmark, Date = may.AddDays(day - 1), Count = count };
+            => new() { Id = id, TenantCode = tenant, BookmarkId = bookmark, Date = From.AddDays(day - 1), Count = count };
         db.Save(
             Row("x3", "mine", "x", 3, 2), Row("x5", "mine", "x", 5, 3), Row("x6", "mine", "x", 6, 100),
             Row("y4", "mine", "y", 4, 1), Row("y2", "mine", "y", 2, 50),
@@ -41,7 +41,7 @@ public class BookmarkQueryTests : IClassFixture<Database>
 
         using var read = db.NewContext();
         var trending = await new TrendingBookmarkQuery(read)
-            .GetTrendingBookmarksAsync("mine", may.AddDays(2).AddHours(14), may.AddDays(4).AddHours(9));
+            .GetTrendingBookmarksAsync("mine", From.AddDays(2).AddHours(14), From.AddDays(4).AddHours(9));
 
         var expected = Enumerable.Range(2, 14).ToDictionary(n => "b" + n, n => (long)n);
         expected["x"] = 5;
