@@ -10,6 +10,7 @@ using CYVITIX.Service.Datastore.Postgres.Models.Call;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using CYVITIX.Analytics.Persistence.Extensions;
 
 namespace CYVITIX.Analytics.Persistence.EntityConfigurations.CallRecords;
 
@@ -22,8 +23,7 @@ public class AnalyticalCallRecordConfiguration : IEntityTypeConfiguration<Analyt
     {
         // Equality is by JSON text, with a copy as the snapshot, so EF notices events added to the
         // same CallEvents list as well as a different list assigned.
-        ValueComparer<List<CallProgressEvent>> comparer = new ValueComparer<List<CallProgressEvent>>((i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
-            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(), i => JsonSerializer.Deserialize<List<CallProgressEvent>>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
+        ValueComparer<List<CallProgressEvent>> comparer = SerializerOptions.JsonValueComparer<List<CallProgressEvent>>();
         
         builder.HasKey(i => new { i.Id, i.TenantCode });
         

@@ -8,6 +8,7 @@ using CYVITIX.Service.Datastore.Postgres.Models.Campaign;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using CYVITIX.Analytics.Persistence.Extensions;
 using System.Text.Json;
 using CYVITIX.Service.Datastore.Postgres.Enums;
 using Priority = cyvitix.analytics.domain.Enums.Priority;
@@ -23,8 +24,7 @@ public class AnalyticalCampaignConfiguration : IEntityTypeConfiguration<Analytic
     {
         // Equality is by JSON text, with a copy as the snapshot, so editing an element in place is
         // seen as a change to Assignees.
-        ValueComparer<Assignee[]> comparer = new ValueComparer<Assignee[]>((i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
-            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(), i => JsonSerializer.Deserialize<Assignee[]>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
+        ValueComparer<Assignee[]> comparer = SerializerOptions.JsonValueComparer<Assignee[]>();
         
         builder.HasKey(i => new { i.Id, i.TenantCode });
         

@@ -7,6 +7,7 @@ using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
+using CYVITIX.Analytics.Persistence.Extensions;
 using CYVITIX.Analytics.Domain.Models.Insights;
 using CYVITIX.Service.Datastore.Postgres.Models.Insights;
 using CYVITIX.Service.Datastore.Postgres.Models.User;
@@ -38,15 +39,9 @@ public class DailyUserInsightConfiguration : IEntityTypeConfiguration<DailyUserI
 
         // Both comparers compare the JSON text and keep a copy as the snapshot, so a change made in
         // place to the loaded object or list is saved.
-        var callInsightsComparer = new ValueComparer<CallInsights>(
-            (i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
-            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(),
-            i => JsonSerializer.Deserialize<CallInsights>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
+        var callInsightsComparer = SerializerOptions.JsonValueComparer<CallInsights>();
 
-        var userStatusesComparer = new ValueComparer<List<UserStatus>>(
-            (i, j) => JsonSerializer.Serialize(i, SerializerOptions) == JsonSerializer.Serialize(j, SerializerOptions),
-            i => JsonSerializer.Serialize(i, SerializerOptions).GetHashCode(),
-            i => JsonSerializer.Deserialize<List<UserStatus>>(JsonSerializer.Serialize(i, SerializerOptions), SerializerOptions));
+        var userStatusesComparer = SerializerOptions.JsonValueComparer<List<UserStatus>>();
 
         builder.Property(i => i.InboundCallInsight).IsRequired()
             .HasColumnType("jsonb")
